@@ -162,6 +162,7 @@ public class PlayerController : NetworkBehaviour
         if (OwnerClientId == GameManager.instance.myClientId)
         {
             _state = player_state.Demon;
+            GetComponent<Monster>().TurnIntoMonster();
         }
     }
 }

@@ -51,6 +51,11 @@ public static class Program
                 case "zone":
                     MenuManager.active.networkType = Enum.Parse<MenuManager.NetwordType>(args[1]);
                     MenuManager.active.transform.position = LocalPlayer().transform.position;
+                    // A new trigger box, so that the next frame's physics sees the player enter it.
+                    var box = MenuManager.active.GetComponent<BoxCollider>();
+                    Object.Destroy(box);
+                    var newBox = MenuManager.active.gameObject.AddComponent<BoxCollider>();
+                    (newBox.isTrigger, newBox.center, newBox.size) = (true, box.center, box.size);
                     break;
                 case "invite": SteamMatchmaking.ReceiveInvite(new Friend(ulong.Parse(args[2]), args[1])); break;
                 case "connect": NetworkManager.Singleton.ConnectClient(ulong.Parse(args[1])); break;
@@ -122,6 +127,7 @@ public static class Program
     {
         null => "null",
         string s => "\"" + s.Replace("\n", "\\n") + "\"",
+        Object o => o.ToString(),
         IDictionary d => "{" + string.Join(", ", d.Keys.Cast<object>().Select(k => k + ": " + Format(d[k]))) + "}",
         IEnumerable e => "[" + string.Join(", ", e.Cast<object>().Select(Format)) + "]",
         _ => value.ToString(),

@@ -87,7 +87,7 @@ namespace UnityEngine
             for (Type t = target.GetType(); method == null && t != null; t = t.BaseType)
                 method = t.GetMethods(AnyInstance | BindingFlags.DeclaredOnly).FirstOrDefault(m => m.Name == message && m.GetParameters().Length == args.Length);
             try { method?.Invoke(target, args); }
-            catch (TargetInvocationException e) { Debug.LogError(e.InnerException); }
+            catch (TargetInvocationException e) { Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message); }
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -117,7 +117,7 @@ namespace UnityEngine
                 {
                     (SendOrPostCallback d, object state) item;
                     lock (queue) { if (queue.Count == 0) return; item = queue.Dequeue(); }
-                    try { item.d(item.state); } catch (Exception e) { Debug.LogError(e); }
+                    try { item.d(item.state); } catch (Exception e) { Debug.LogError(e.GetType().Name + ": " + e.Message); }
                 }
             }
         }

@@ -54,7 +54,7 @@ namespace UnityEngine
             foreach (var c in scripts) if (Alive(c)) Call(c, "Update");
             context.Run();
             foreach (var co in coroutines.ToList())
-                if (!co.owner.gameObject.activeInHierarchy) coroutines.Remove(co);
+                if (co.owner == null || !co.owner.gameObject.activeInHierarchy) coroutines.Remove(co);
                 else if (co.frame < frame && Time.time >= co.resumeAt && !Step(co)) coroutines.Remove(co);
             foreach (var c in Scripts()) if (Alive(c)) Call(c, "LateUpdate");
             Physics.Triggers();

@@ -21,8 +21,6 @@ namespace Unity.Netcode
         public NetworkObject NetworkObject => GetComponent<NetworkObject>();
         public ulong OwnerClientId => NetworkObject != null ? NetworkObject.OwnerClientId : NetworkManager.ServerClientId;
         public bool IsOwner => NetworkManager.Singleton != null && OwnerClientId == NetworkManager.Singleton.LocalClientId;
-        public bool IsHost => NetworkManager.Singleton != null && NetworkManager.Singleton.IsHost;
-        public bool IsServer => NetworkManager.Singleton != null && NetworkManager.Singleton.IsServer;
         public virtual void OnNetworkSpawn() { }
     }
 
@@ -50,14 +48,14 @@ namespace Unity.Netcode
         public NetworkConfig NetworkConfig = new NetworkConfig();
         public NetworkSceneManager SceneManager = new NetworkSceneManager();
         public ulong LocalClientId;
-        public bool IsHost, IsServer, IsClient;
+        public bool IsHost, IsClient;
         readonly List<GameObject> players = new List<GameObject>();
 
         void Awake() => Singleton = this;
 
         public bool StartHost()
         {
-            IsHost = IsServer = true;
+            IsHost = true;
             return Begin(ServerClientId);
         }
 
@@ -91,7 +89,7 @@ namespace Unity.Netcode
         {
             foreach (var player in players) Destroy(player);
             players.Clear();
-            IsHost = IsServer = IsClient = false;
+            IsHost = IsClient = false;
             LocalClientId = 0;
         }
 

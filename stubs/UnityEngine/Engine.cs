@@ -143,7 +143,7 @@ namespace UnityEngine
         public static float time;
     }
 
-    public enum KeyCode { None, Space, Tab, LeftShift, LeftControl, E, F, W, A, S, D, UpArrow, DownArrow, LeftArrow, RightArrow }
+    public enum KeyCode { Space, Tab, LeftShift, LeftControl, E, F, W, A, S, D, UpArrow, DownArrow, LeftArrow, RightArrow }
 
     public static class Input
     {
@@ -188,7 +188,7 @@ namespace UnityEngine
         public static void LogError(object message) => Console.WriteLine("[Error] " + message);
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {

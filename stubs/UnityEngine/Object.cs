@@ -210,7 +210,6 @@ namespace UnityEngine
 
         public Vector3 forward => rotation * new Vector3(0, 0, 1);
         public Vector3 right => rotation * new Vector3(1, 0, 0);
-        public Vector3 up => rotation * Vector3.up;
 
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }

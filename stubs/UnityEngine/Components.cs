@@ -120,12 +120,12 @@ namespace UnityEngine
         // stop overlapping it.
         internal static void Triggers()
         {
-            var colliders = Object.FindObjectsOfType<Collider>();
+            var boxes = Object.FindObjectsOfType<Collider>().ToDictionary(c => c, c => (min: c.Min, max: c.Max));
             var now = new HashSet<(Collider, Collider)>();
-            foreach (var t in colliders.Where(c => c.isTrigger))
-                foreach (var o in colliders)
-                    if (o.gameObject != t.gameObject && Enumerable.Range(0, 3).All(i => t.Min[i] <= o.Max[i] && o.Min[i] <= t.Max[i]))
-                        now.Add((t, o));
+            foreach (var t in boxes.Where(b => b.Key.isTrigger))
+                foreach (var o in boxes)
+                    if (o.Key.gameObject != t.Key.gameObject && Enumerable.Range(0, 3).All(i => t.Value.min[i] <= o.Value.max[i] && o.Value.min[i] <= t.Value.max[i]))
+                        now.Add((t.Key, o.Key));
             var before = touching;
             touching = now;
             foreach (var pair in now.Where(p => !before.Contains(p))) Send(pair.Item1, "OnTriggerEnter", pair.Item2);

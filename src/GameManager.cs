@@ -313,7 +313,10 @@ public class GameManager : MonoBehaviour
 
         Steamworks.Data.Image? image = await SteamFriends.GetLargeAvatarAsync(_friend.Id);
 
-        newInvite.pictureObject.texture = GetTextureFromImage(image.Value);
+        if (image != null)
+        {
+            newInvite.pictureObject.texture = GetTextureFromImage(image.Value);
+        }
         
         // Add button functionality    
         newInvite.inviteButton = newInviteObject.GetComponentInChildren<Button>();  

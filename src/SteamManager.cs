@@ -28,7 +28,10 @@ public class SteamManager : MonoBehaviour
 
         // My avatar
         Steamworks.Data.Image? image = await SteamFriends.GetLargeAvatarAsync(SteamClient.SteamId);
-        playerPicture.texture = GetTextureFromImage((Steamworks.Data.Image)image);
+        if (image != null)
+        {
+            playerPicture.texture = GetTextureFromImage((Steamworks.Data.Image)image);
+        }
     }
 
     public static Texture2D GetTextureFromImage(Steamworks.Data.Image image)

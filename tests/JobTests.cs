@@ -44,6 +44,10 @@ public class JobTests
             Assert.Equal("1", Field("Alice", "OwnerClientId"));
             Assert.Contains("LobbyPage at", Run("show LobbyPage"));
         }
+        // A friend whose avatar Steam can't give still gets a working card.
+        Start();
+        Run("invite Zed 5", "frames 1", "click Zed", "frames 1");
+        Assert.Equal("IsClient", Field("NetworkManager", "_UserGameState"));
     }
 
     [Fact]

@@ -47,9 +47,10 @@ namespace Steamworks
     public static class SteamFriends
     {
         // Draws a 64×64 picture from the id: other ids give other colours, and it shades along
-        // both axes.
+        // both axes. An id below the first user account's has no picture, and gets none.
         public static Task<Image?> GetLargeAvatarAsync(SteamId steamId)
         {
+            if (steamId.Value < 76561197960265728UL) return Task.FromResult<Image?>(null);
             const int size = 64;
             ulong h = steamId.Value * 0x9E3779B97F4A7C15UL;
             var data = new byte[size * size * 4];

@@ -94,9 +94,12 @@ public static class MenuScene
             Add<LightPlus>(light);
         }
         Add<BillBoardEffect>(Make("Billboard", null, 0, 2, 10), "lockX", true);
-        var trigger = Make("MenuTrigger", null, -15, 0, -15);
-        Add<MenuManager>(trigger, "maxPlayer", 4);
-        Add<BoxCollider>(trigger, "isTrigger", true, "center", new Vector3(0, 1, 0), "size", new Vector3(2, 2, 2));
+        foreach (MenuManager.NetwordType type in System.Enum.GetValues(typeof(MenuManager.NetwordType)))
+        {
+            var trigger = Make(type + "Trigger", null, -15, 0, -15 + 4 * (int)type);
+            Add<MenuManager>(trigger, "networkType", type, "maxPlayer", 4);
+            Add<BoxCollider>(trigger, "isTrigger", true, "center", new Vector3(0, 1, 0), "size", new Vector3(2, 2, 2));
+        }
     }
 
     static GameObject Player(GameObject prefabs, LayerMask groundMask, int onlyMonster)

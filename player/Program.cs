@@ -49,12 +49,12 @@ public static class Program
                 case "keys": Input.SetKeys(args.Skip(1).Select(Enum.Parse<KeyCode>).ToArray()); break;
                 case "mouse": Input.MoveMouse(Number(args[1]), Number(args[2])); break;
                 case "zone":
-                    MenuManager.active.networkType = Enum.Parse<MenuManager.NetwordType>(args[1]);
-                    MenuManager.active.transform.position = LocalPlayer().transform.position;
+                    var zone = Object.FindObjectsOfType<MenuManager>().First(m => m.networkType == Enum.Parse<MenuManager.NetwordType>(args[1]));
+                    zone.transform.position = LocalPlayer().transform.position;
                     // A new trigger box, so that the next frame's physics sees the player enter it.
-                    var box = MenuManager.active.GetComponent<BoxCollider>();
+                    var box = zone.GetComponent<BoxCollider>();
                     Object.Destroy(box);
-                    var newBox = MenuManager.active.gameObject.AddComponent<BoxCollider>();
+                    var newBox = zone.gameObject.AddComponent<BoxCollider>();
                     (newBox.isTrigger, newBox.center, newBox.size) = (true, box.center, box.size);
                     break;
                 case "invite": SteamMatchmaking.ReceiveInvite(new Friend(ulong.Parse(args[2]), args[1])); break;

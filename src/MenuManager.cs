@@ -2,7 +2,7 @@
  * Turns a trigger volume into a menu action when an object tagged Player enters it. Host starts
  * hosting with maxPlayer slots, Connect joins the lobby and Steam id stored from the last invite
  * through GameManager, and Disconnect leaves the session. The first instance becomes the static
- * active, and later ones remove their own component.
+ * active, which holds the last invite for every trigger.
  */
 using Steamworks;
 using Steamworks.Data;
@@ -32,12 +32,11 @@ public class MenuManager : MonoBehaviour
     [Tooltip("This is only need a object if its not a scene swap...")]
     public GameObject cameraObject;
 
-    /// <method name="Awake" summery="This is a singleton and put the value of this monobehaivor in the static var called active..."/>
+    /// <method name="Awake" summery="The first trigger puts the value of this monobehaivor in the static var called active..."/>
     void Awake()
     {
         if (active != null)
         {
-            Destroy(this);
             return;
         }
         
@@ -55,7 +54,7 @@ public class MenuManager : MonoBehaviour
             
             if(networkType == NetwordType.Connect)
             {
-                GameManager.instance.OnInviteButtonClick(lastLobbyData, lastSteamData);
+                GameManager.instance.OnInviteButtonClick(active.lastLobbyData, active.lastSteamData);
             } 
 
             if(networkType == NetwordType.Disconnect)

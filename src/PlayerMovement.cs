@@ -146,8 +146,8 @@ public class PlayerMovement : MonoBehaviour
 
         } else
         {
-            // If the player is in the air, after be grounded, he isn't running
-            if (!isRunning)
+            // If the player lets go of the run key in the air, he isn't running once he lands
+            if (Input.GetKeyUp(KeyCode.LeftShift))
             {
                 if(!isCrouching) // but if he's crouching
                 {

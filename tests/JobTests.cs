@@ -134,6 +134,11 @@ public class JobTests
         Run("keys", "frames 1");
         Assert.Equal("False", Field("MenuAvatar", "isCrouching"));
         Assert.Equal("\"trStand\"", Field("MenuAvatar", "lastTrigger"));
+        // Running off the floor's edge and letting go of the run key in the air ends the run.
+        Run("keys D LeftShift", "frames 80", "keys D", "frames 1", "keys A", "frames 60");
+        Assert.Equal("False", Field("MenuAvatar", "isRunning"));
+        Run("keys LeftControl", "frames 1");
+        Assert.Equal("True", Field("MenuAvatar", "isCrouching"));
     }
 
     [Fact]

@@ -20,6 +20,7 @@ public class NPC_Controller : MonoBehaviour
 
     private void LateUpdate()
     {
+        TargetsInside.RemoveAll(target => target == null); // a player that left the game sends no exit
         if(TargetsInside.Count == 0)
         {
             agent.SetDestination(spawn.position);

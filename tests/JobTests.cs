@@ -217,6 +217,9 @@ public class JobTests
         Run("keys S", "frames 150", "keys", "frames 300");
         Assert.Equal("False", Field("NPC", "isPlaying"));
         Assert.Contains("NPC at (-8.00, 0.00, 8.00)", Run("show NPC"));
+        // A chased player who leaves the game sends no exit, and the NPC still goes back.
+        Run("keys W", "frames 150", "keys", "zone Disconnect", "frames 300");
+        Assert.Contains("NPC at (-8.00, 0.00, 8.00)", Run("show NPC"));
     }
 
     [Fact]

@@ -117,7 +117,7 @@ namespace UnityEngine
             new Vector3(Math.Clamp(p.x, min.x, max.x), Math.Clamp(p.y, min.y, max.y), Math.Clamp(p.z, min.z, max.z));
 
         // Sends OnTriggerEnter and OnTriggerExit to a trigger's scripts as other boxes start and
-        // stop overlapping it.
+        // stop overlapping it; as in Unity, a box that is destroyed or turned off sends no exit.
         internal static void Triggers()
         {
             var boxes = Object.FindObjectsOfType<Collider>().ToDictionary(c => c, c => (min: c.Min, max: c.Max));
@@ -129,7 +129,7 @@ namespace UnityEngine
             var before = touching;
             touching = now;
             foreach (var pair in now.Where(p => !before.Contains(p))) Send(pair.Item1, "OnTriggerEnter", pair.Item2);
-            foreach (var pair in before.Where(p => !now.Contains(p))) Send(pair.trigger, "OnTriggerExit", pair.other);
+            foreach (var pair in before.Where(p => !now.Contains(p) && boxes.ContainsKey(p.trigger) && boxes.ContainsKey(p.other))) Send(pair.trigger, "OnTriggerExit", pair.other);
         }
 
         static void Send(Collider trigger, string message, Collider other)

@@ -259,12 +259,12 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// Searches the cards by Steam id rather than by key, and the last match visited wins.
-    /// whatIndex starts at 100, and the entry is removed only after a match has changed it.
+    /// The entry is removed only when a match has set whatIndex.
     /// </summary>
     public void RemovePlayerFromDictionary(ulong _steamId)
     {
         GameObject toDestroy = null;
-        ulong whatIndex = 100;
+        ulong? whatIndex = null;
         foreach (KeyValuePair<ulong, GameObject> queuedClients in playerInfo)
         {
             if (queuedClients.Value.GetComponent<NetworkPlayer>().steamId == _steamId)
@@ -273,8 +273,8 @@ public class GameManager : MonoBehaviour
                 whatIndex = queuedClients.Key;
             }
         }
-        if(whatIndex != 100)
-            playerInfo.Remove(whatIndex);
+        if(whatIndex != null)
+            playerInfo.Remove(whatIndex.Value);
         if(toDestroy != null)
             Destroy(toDestroy);
     }

@@ -1,6 +1,6 @@
 /*
  * Toggles a flag, and while the flag stays set a coroutine flips the attached Light on and off
- * every flickSpeed seconds.
+ * every flickSpeed seconds, then turns it back on.
  */
 using UnityEngine;
 using System.Collections;
@@ -20,11 +20,12 @@ public class LightPlus : MonoBehaviour
 
     public void SwitchFlicking()
     {
-        // Each call starts a coroutine; once the flag turns off, the loop ends at its next check
-        // and leaves the light as it is.
+        // Each call stops the running loop and starts a new one, which ends at once with the
+        // light on when the flag turned off.
         isFlicking = !isFlicking;
         if(thisLight != null)
         {
+            StopAllCoroutines();
             StartCoroutine(BlinkLights());
         }
     }
@@ -36,5 +37,6 @@ public class LightPlus : MonoBehaviour
             thisLight.enabled = !thisLight.enabled;
             yield return new WaitForSeconds(flickSpeed);
         }
+        thisLight.enabled = true;
     }
 }

@@ -97,6 +97,12 @@ namespace UnityEngine
             return co;
         }
 
+        // The frame loop drops a coroutine that has no owner.
+        internal static void StopCoroutines(MonoBehaviour owner)
+        {
+            foreach (var co in coroutines) if (ReferenceEquals(co.owner, owner)) co.owner = null;
+        }
+
         static bool Step(Coroutine co)
         {
             if (!co.routine.MoveNext()) return false;

@@ -14,14 +14,13 @@ public class NetworkTransmission : NetworkBehaviour // Handles sending/recieving
     //set instance for this script and check for duplicates of itself
     void Awake()
     {
-        DontDestroyOnLoad(this.gameObject);
-
         if (instance != null)
         {
             Destroy(this);
         }
         else
         {
+            DontDestroyOnLoad(this.gameObject);
             instance = this;
         }
     }

@@ -212,7 +212,7 @@ public class GameManager : MonoBehaviour
         {
             ulong _steamId = queuedClients.Value.GetComponent<NetworkPlayer>().steamId;
             string _steamName = queuedClients.Value.GetComponent<NetworkPlayer>().steamName;
-            ulong _clientId = (ulong)queuedClients.Key;
+            ulong _clientId = queuedClients.Key;
 
             NetworkTransmission.instance.UpdateClientsPlayerInfoClientRPC(_steamId, _steamName, _clientId);
             NetworkTransmission.instance.UpdateClientsInServerRPC();
@@ -232,7 +232,7 @@ public class GameManager : MonoBehaviour
         foreach(KeyValuePair<ulong, GameObject> queuedClients in playerInfo)
         {
             string _steamName = queuedClients.Value.GetComponent<NetworkPlayer>().steamName;
-            ulong _clientId = (ulong)queuedClients.Key;
+            ulong _clientId = queuedClients.Key;
 
             for(int i = 0; i < spawnedObjects.Length; i++)
             {
@@ -322,10 +322,7 @@ public class GameManager : MonoBehaviour
         newInvite.inviteButton = newInviteObject.GetComponentInChildren<Button>();  
         NetworkManager.Singleton.NetworkConfig.NetworkTransport.GetCurrentRtt(NetworkManager.ServerClientId);
         
-        // The friend id is copied to a local for the lambda and cast to SteamId for
-        // OnInviteButtonClick.
-        ulong idToSend = _friend.Id;
-        newInvite.inviteButton.onClick.AddListener(() => OnInviteButtonClick(_lobby, (SteamId)idToSend));  
+        newInvite.inviteButton.onClick.AddListener(() => OnInviteButtonClick(_lobby, _friend.Id));  
         invitesList.Add(newInvite);  
     }
 

@@ -120,9 +120,7 @@ public class NetworkTransmission : NetworkBehaviour // Handles sending/recieving
     {
         GameManager.instance.mainUI.SetActive(true);
 
-        Steamworks.Data.Lobby? currentLobby = NetworkManagerController.instance.currentLobby;
-        Steamworks.Data.Lobby unwrappedLobby = currentLobby.Value;
-        unwrappedLobby.SetJoinable(false);
+        NetworkManagerController.instance.currentLobby.Value.SetJoinable(false);
 
         NetworkObject[] networkObjects = FindObjectsOfType<NetworkObject>();
 
@@ -130,7 +128,7 @@ public class NetworkTransmission : NetworkBehaviour // Handles sending/recieving
         {
             if (netObj.CompareTag("Player"))
             {
-                netObj.transform.position = new Vector3(0, 0, 0);
+                netObj.transform.position = Vector3.zero;
             }
 
         }

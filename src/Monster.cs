@@ -110,8 +110,7 @@ public class Monster : NetworkBehaviour
             Camera playerCamera = GetComponentInChildren<Camera>();
 
             // Add the monster-only layer to the camera's culling mask
-            int newMask = playerCamera.cullingMask | (1 << monsterOnlyLayerIndex); // Use the layer index
-            playerCamera.cullingMask = newMask;
+            playerCamera.cullingMask |= 1 << monsterOnlyLayerIndex;
         }
     }
 }

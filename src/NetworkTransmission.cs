@@ -138,16 +138,16 @@ public class NetworkTransmission : NetworkBehaviour // Handles sending/recieving
     #endregion 
 
 
-    #region RPCTest
+    #region Player Names
 
     [ServerRpc(RequireOwnership = false)]
-    public void UpdateClientsInServerRPC() // testing RPC function
+    public void UpdateClientsInServerRPC() // asks every client to put the Steam names on the players
     { 
         UpdateClientRPC();
     }
 
     [ClientRpc]
-    void UpdateClientRPC() // testing RPC function 
+    void UpdateClientRPC() // runs on the client
     {
         GameManager.instance.CheckForName();
     }

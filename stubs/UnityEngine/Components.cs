@@ -31,7 +31,6 @@ namespace UnityEngine
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public void SetFloat(string property, float value) => floats[property] = value;
-        public float GetFloat(string property) => floats.TryGetValue(property, out float value) ? value : 0;
         public override string ToString() => name + " {" + string.Join(", ", floats.Select(f => f.Key + "=" + f.Value)) + "}";
     }
 
